@@ -84,10 +84,10 @@ namespace ViewMateProfessional64 {
                             // Delegate equality matches by target and method, and only the first
                             // matching sink is removed.
                             if (helper.m_OnDoneDelegate.Equals(handler)) {
-                                this.m_aEventSinkHelpers.RemoveAt(i);
-                                // Unadvise runs after RemoveAt, so if it throws, the helper is
-                                // already out of the list while the connection may still call it.
+                                // Unadvise runs before RemoveAt, so if it throws, the helper stays
+                                // in the list, where a later remove or Dispose can still reach it.
                                 this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                                this.m_aEventSinkHelpers.RemoveAt(i);
                                 // len is the count before removal, so any value above 1 means
                                 // other listeners remain and the connection point must stay live.
                                 if ((len > 1)) {
