@@ -40,6 +40,9 @@ namespace ViewMateProfessional64 {
         /// </summary>
         public int m_dwCookie;
         
+        /// <summary>
+        /// The caller's handler for OnDone.
+        /// </summary>
         public IEvents_OnDoneEventHandler m_OnDoneDelegate;
     }
     
@@ -59,7 +62,9 @@ namespace ViewMateProfessional64 {
             try {
                 System.Threading.Monitor.Enter(this, ref lockTaken);
                 if ((this.m_ConnectionPoint != null)) {
-                    foreach (ViewMateProfessional64.IEvents_SinkHelper helper in this.m_aEventSinkHelpers) {
+                    int len = this.m_aEventSinkHelpers.Count;
+                    for (int i = 0; (i < len); i = (i + 1)) {
+                        ViewMateProfessional64.IEvents_SinkHelper helper = ((ViewMateProfessional64.IEvents_SinkHelper)(this.m_aEventSinkHelpers[i]));
                         this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
                     }
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
