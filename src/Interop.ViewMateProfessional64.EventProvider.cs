@@ -24,7 +24,6 @@ namespace ViewMateProfessional64 {
     internal sealed partial class IEvents_EventProvider : System.IDisposable {
         
         private void Init() {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint tmp = null;
             System.Guid g = new System.Guid(new byte[] {
                         58,
                         96,
@@ -42,8 +41,7 @@ namespace ViewMateProfessional64 {
                         212,
                         22,
                         68});
-            ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(this.m_wkConnectionPointContainer.Target)).FindConnectionPoint(ref g, out tmp);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(tmp));
+            ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(this.m_wkConnectionPointContainer.Target)).FindConnectionPoint(ref g, out this.m_ConnectionPoint);
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
