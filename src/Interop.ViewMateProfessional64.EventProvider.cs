@@ -10,9 +10,9 @@ namespace ViewMateProfessional64 {
         /// <summary>
         /// A sink whose delegate is null ignores the notification.
         /// </summary>
-        public void OnDone(int a) {
+        public void OnDone(int ProcessID) {
             if ((this.m_OnDoneDelegate != null)) {
-                this.m_OnDoneDelegate(a);
+                this.m_OnDoneDelegate(ProcessID);
             }
         }
         
